@@ -50,9 +50,10 @@ namespace Aspose.Words.Reporting
 		{
 			foreach (XElement field in Fields(this.mDoc.Xml.Root))
 			{
-				int i = Array.FindIndex(fieldNames, n => n.Equals(FieldName(field), StringComparison.OrdinalIgnoreCase));
+				string name = FieldName(field);
+				int i = Array.FindIndex(fieldNames, n => n.Equals(name, StringComparison.OrdinalIgnoreCase));
 				if (i >= 0)
-					this.Merge(field, 0, values[i]);
+					this.Merge(field, name, 0, values[i]);
 			}
 		}
 
@@ -78,7 +79,7 @@ namespace Aspose.Words.Reporting
 						if (name.StartsWith("TableStart:") || name.StartsWith("TableEnd:"))
 							field.Remove();
 						else
-							this.Merge(field, i, table.Columns.Contains(name) ? table.Rows[i][name] : null);
+							this.Merge(field, name, i, table.Columns.Contains(name) ? table.Rows[i][name] : null);
 					}
 				}
 				region.Remove();
@@ -106,9 +107,9 @@ namespace Aspose.Words.Reporting
 			return field.Ancestors(Document.W + "tr").FirstOrDefault() ?? field.Ancestors(Document.W + "p").First();
 		}
 
-		private void Merge(XElement field, int recordIndex, object value)
+		private void Merge(XElement field, string name, int recordIndex, object value)
 		{
-			MergeFieldEventArgs e = new MergeFieldEventArgs(FieldName(field), recordIndex, Convert.ToString(value));
+			MergeFieldEventArgs e = new MergeFieldEventArgs(name, recordIndex, Convert.ToString(value));
 			if (this.MergeField != null)
 				this.MergeField(this, e);
 			field.ReplaceWith(Document.Run(e.Text));
