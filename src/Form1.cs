@@ -355,11 +355,9 @@ namespace WindowsApplication2
 				doc.Save("demo.doc", SaveFormat.Doc);
 				label1.Text = "操作成功";
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				// Every exception ends up here, including a missing file or a missing table, not
-				// only a template that is in use.
-				label1.Text = "请确保使用的word模板没有被使用！";
+				label1.Text = "操作失败：" + ex.Message;
 				label1.ForeColor = Color.Red;
 			}
 		}

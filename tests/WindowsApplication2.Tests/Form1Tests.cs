@@ -90,7 +90,8 @@ namespace WindowsApplication2.Tests
 			try
 			{
 				Label label = Click("button1");
-				Assert.Equal("请确保使用的word模板没有被使用！", label.Text);
+				Assert.StartsWith("操作失败：", label.Text);
+				Assert.Contains("test.doc", label.Text);
 				Assert.Equal(Color.Red, label.ForeColor);
 			}
 			finally
