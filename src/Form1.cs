@@ -234,7 +234,7 @@ namespace WindowsApplication2
 			else if (e.FieldName.ToLower().Equals("id"))
 			{
 				// RecordIndex is zero-based, so the "id" field shows 1 for the first record.
-				e.Text = ((e.RecordIndex + 1)).ToString();
+				e.Text = (e.RecordIndex + 1).ToString();
 			}
 		}
 
