@@ -331,24 +331,24 @@ namespace WindowsApplication2
 				//合并数据到模板
 				doc.MailMerge.ExecuteWithRegions(ds);
 
-				Aspose.Words.Bookmark userName;
+				Aspose.Words.Bookmark bookmark;
 				//使用书签进行数据绑定 http://www.aspose.com.cn/docs/display/wordsnet/Bookmarks+in+Microsoft+Word
 				//模板文件中使用书签，因为如果表格使用书签会影响书签的合并，所以在表格下使用书签，下面是得到该书签的方法
 				if (doc.Range.Bookmarks["UserName"] != null)
 				{
 					//通过Range获取书签的方法
-					userName = doc.Range.Bookmarks["UserName"];
-					userName.Text = "小李子";
+					bookmark = doc.Range.Bookmarks["UserName"];
+					bookmark.Text = "小李子";
 				}
 				if (doc.Range.Bookmarks["DateTime"] != null)
 				{
-					userName = doc.Range.Bookmarks["DateTime"];
-					userName.Text = DateTime.Now.ToString("yyyy-MM-dd");
+					bookmark = doc.Range.Bookmarks["DateTime"];
+					bookmark.Text = DateTime.Now.ToString("yyyy-MM-dd");
 				}
 				if (doc.Range.Bookmarks["Remark"] != null)
 				{
-					userName = doc.Range.Bookmarks["Remark"];
-					userName.Text = "测试一个超长文字测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试";
+					bookmark = doc.Range.Bookmarks["Remark"];
+					bookmark.Text = "测试一个超长文字测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试测试";
 				}
 				// The relative path resolves against the current working directory, not the folder
 				// of the executable where the template was read.
